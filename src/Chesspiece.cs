@@ -7,6 +7,14 @@ using UnityEngine;
 /// </summary>
 public class Chesspiece : MonoBehaviour
 {
+    public const int WHITE_CHESS_PIECE = Constant.WHITE;
+    public const int BLACK_CHESS_PIECE = Constant.BLACK;
+    public const int KING = Constant.KING;
+    public const int QUEEN = Constant.QUEEN;
+    public const int BISHOP = Constant.BISHOP;
+    public const int KNIGHT = Constant.KNIGHT;
+    public const int ROOK = Constant.ROOK;
+    public const int PAWN = Constant.PAWN;
     public int key;
     // The type of the piece
     public int pieceType { get; set; }

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
-using UnityEngine.Serialization;
-using UnityEngine.TextCore;
 
 public class DropdownSample : MonoBehaviour
 {

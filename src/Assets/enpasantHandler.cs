@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Scripts;
-using static Assets.Scripts.GameSetup;
 
 
 namespace Assets

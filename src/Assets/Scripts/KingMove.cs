@@ -199,7 +199,7 @@ namespace Assets.Scripts {
                 // (0,0).
                 if (chesspiece.color == Player.BLACK) {
                     if (board[0, 4].piece == null && board[0, 5].piece == null && board[0, 6].piece == null) {
-                        if (board[0, 7].piece != null && board[0, 7].piece.pieceType == PieceType.Rook) {
+                        if (board[0, 7].piece != null && board[0, 7].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[0, 7].piece.hasMoved) {
                                 conditionForLongCastling = true;
                             }
@@ -207,7 +207,7 @@ namespace Assets.Scripts {
                     }
                 } else {
                     if (board[7, 4].piece == null && board[7, 5].piece == null && board[7, 6].piece == null) {
-                        if (board[7, 7].piece != null && board[7, 7].piece.pieceType == PieceType.Rook) {
+                        if (board[7, 7].piece != null && board[7, 7].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[7, 7].piece.hasMoved) {
                                 conditionForLongCastling = true;
                             }
@@ -217,7 +217,7 @@ namespace Assets.Scripts {
             } else {
                 if (chesspiece.color == Player.WHITE) {
                     if (board[0, 1].piece == null && board[0, 2].piece == null && board[0, 3].piece == null) {
-                        if (board[0, 0].piece != null && board[0, 0].piece.pieceType == PieceType.Rook) {
+                        if (board[0, 0].piece != null && board[0, 0].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[0, 0].piece.hasMoved) {
                                 conditionForLongCastling = true;
                             }
@@ -225,7 +225,7 @@ namespace Assets.Scripts {
                     }
                 } else {
                     if (board[7, 1].piece == null && board[7, 2].piece == null && board[7, 3].piece == null) {
-                        if (board[7, 0].piece != null && board[7, 0].piece.pieceType == PieceType.Rook) {
+                        if (board[7, 0].piece != null && board[7, 0].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[7, 0].piece.hasMoved) {
                                 conditionForLongCastling = true;
                             }
@@ -244,7 +244,7 @@ namespace Assets.Scripts {
             if (isBoardFlipped) {
                 if (chesspiece.color == Player.BLACK) {
                     if (board[0, 1].piece == null && board[0, 2].piece == null) {
-                        if (board[0, 0].piece != null && board[0, 0].piece.pieceType == PieceType.Rook) {
+                        if (board[0, 0].piece != null && board[0, 0].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[0, 0].piece.hasMoved) {
                                 conditionForShortCastling = true;
                             }
@@ -252,7 +252,7 @@ namespace Assets.Scripts {
                     }
                 } else {
                     if (board[7, 1].piece == null && board[7, 2].piece == null) {
-                        if (board[7, 0].piece != null && board[7, 0].piece.pieceType == PieceType.Rook) {
+                        if (board[7, 0].piece != null && board[7, 0].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[7, 0].piece.hasMoved) {
                                 conditionForShortCastling = true;
                             }
@@ -262,7 +262,7 @@ namespace Assets.Scripts {
             } else {
                 if (chesspiece.color == Player.WHITE) {
                     if (board[0, 5].piece == null && board[0, 6].piece == null) {
-                        if (board[0, 7].piece != null && board[0, 7].piece.pieceType == PieceType.Rook) {
+                        if (board[0, 7].piece != null && board[0, 7].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[0, 7].piece.hasMoved) {
                                 conditionForShortCastling = true;
                             }
@@ -270,7 +270,7 @@ namespace Assets.Scripts {
                     }
                 } else {
                     if (board[7, 5].piece == null && board[7, 6].piece == null) {
-                        if (board[7, 7].piece != null && board[7, 7].piece.pieceType == PieceType.Rook) {
+                        if (board[7, 7].piece != null && board[7, 7].piece.pieceType == (int)PieceType.Rook) {
                             if (!board[7, 7].piece.hasMoved) {
                                 conditionForShortCastling = true;
                             }
@@ -330,7 +330,7 @@ namespace Assets.Scripts {
             if (boardObj.isOnBoard(newPosition)) {
                 if (board[newPosition.Row, newPosition.Column].piece != null) {
                     if (board[newPosition.Row, newPosition.Column].piece.color != chesspiece.color) {
-                        if (board[newPosition.Row, newPosition.Column].piece.pieceType == PieceType.King) {
+                        if (board[newPosition.Row, newPosition.Column].piece.pieceType == (int)PieceType.King) {
                             isOpponentKing = true;
                         }
                     }

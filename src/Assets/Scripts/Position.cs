@@ -20,6 +20,12 @@ namespace Assets.Scripts {
         /// long castle, 4 en passant, 5 double pawn step.
         /// </summary>
         public int moveType = -1;
+        public const int normalMove = 0;
+        public const int capture = 1;
+        public const int shortCastle = 2;
+        public const int longCastle = 3;
+        public const int enpassant = 4;
+        public const int pawnSkip = 5;
         public Position fatherPos;
 
         public int eveluationValue;

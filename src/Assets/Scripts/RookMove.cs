@@ -79,7 +79,7 @@ namespace Assets.Scripts {
             while (boardObj.isOnBoard(newPosition)) {
                 if (board[newPosition.Row, newPosition.Column].piece != null) {
                     if (board[newPosition.Row, newPosition.Column].piece.color != chesspiece.color) {
-                        if (board[newPosition.Row, newPosition.Column].piece.pieceType == PieceType.King) {
+                        if (board[newPosition.Row, newPosition.Column].piece.pieceType == (int)PieceType.King) {
                             isOpponentKing = true;
                         }
                     }

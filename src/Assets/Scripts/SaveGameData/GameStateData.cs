@@ -1,4 +1,3 @@
-using Assets.Scripts.Menus;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -165,7 +164,13 @@ namespace Assets.Scripts
         SHORT_CASTLE = 2,
         LONG_CASTLE = 3,
         EN_PASSANT = 4,
-        PAWN_SKIP = 5
+        PAWN_SKIP = 5,
+        None = 0,
+        Attack = 1,
+        ShortCastle = 2,
+        LongCastle = 3,
+        Enpassant = 4,
+        Promotion = 5
     }
 
     /// <summary>
@@ -181,6 +186,18 @@ namespace Assets.Scripts
         ROOK = 5,
         PAWN = 6,
         WHITE = 8,
-        BLACK = 16
+        BLACK = 16,
+        King = 1,
+        Queen = 2,
+        Bishop = 3,
+        Knight = 4,
+        Rook = 5,
+        Pawn = 6
+    }
+
+    public enum PieceColor
+    {
+        White = 8,
+        Black = 16
     }
 }
