@@ -310,6 +310,7 @@ public class GameState : MonoBehaviour
 
         }
         PerspectiveManager();
+        FlipBoardGraphically();
         IsCheckMate(currentPlayer);
     }
 
@@ -327,7 +328,7 @@ public class GameState : MonoBehaviour
         {
             PVE();
         }
-        board.UpdateFullMoveClock(isWhiteTurn);
+        board.UpdateFullMoveClock(!isWhiteTurn);
         // 100 half-moves is the fifty-move rule; it is reported as a draw.
         if (board.halfMoveClock >= 100)
         {

@@ -333,7 +333,7 @@ public class MoveScript : MonoBehaviour
             else
             {
                 king.MoveGraphically(board[7, 5]);
-                board[7, 7].piece.MoveGraphically(board[7, 3]);
+                board[7, 7].piece.MoveGraphically(board[7, 4]);
             }
         }
         else

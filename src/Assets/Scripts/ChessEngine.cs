@@ -609,7 +609,7 @@ namespace Assets.Scripts
                     //Move the king
                     king.MoveGraphically(board[7, 5], true);
                     //Move the rook
-                    board[7, 7].piece.MoveGraphically(board[7, 3], true);
+                    board[7, 7].piece.MoveGraphically(board[7, 4], true);
                 }
             }
             else
