@@ -529,7 +529,9 @@ public class Board: MonoBehaviour
                     break;
             }
             // En passant is re-armed only after the pieces are back, because the pawn is looked up
-            // by its restored square.
+            // by its restored square; a side that had none before the move has none again.
+            enpasantHandler.ClearEnpasant((int)PieceColor.White);
+            enpasantHandler.ClearEnpasant((int)PieceColor.Black);
             if (previousState.whiteEnpassantPos != null)
             {
                 enpasantHandler.SetEnpasant(Positions[previousState.whiteEnpassantPos.Row, previousState.whiteEnpassantPos.Column].piece);
