@@ -269,7 +269,8 @@ public class Board: MonoBehaviour
 
         // PieceTypeToChar gives ' ' for a pawn, so a pawn move starts with its destination square
         // or, on a capture, its origin file ("exd5").
-        char piece = PieceTypeToChar(chesspiece.pieceType);
+        // A promotion is a pawn's move, even when the pawn has already been changed.
+        char piece = promtionType != ' ' ? ' ' : PieceTypeToChar(chesspiece.pieceType);
         if (piece != ' ')
         {
             movString += piece;
