@@ -53,8 +53,10 @@ public class FileHandler
             string enPassantTargetSquare = components[3];
             string halfMoveClock = components[4];
             string fullMoveNumber = components[5];
-            // Only the en passant square is taken from the FEN; pieces come from the saved piece
-            // lists.
+            board.halfMoveClock = int.Parse(halfMoveClock);
+            board.fullMoveClock = int.Parse(fullMoveNumber);
+            // Only the en passant square and the clocks are taken from the FEN; pieces come from
+            // the saved piece lists.
             board.LoadGameState(gameStateData.WhitePieces, gameStateData.BlackPieces, gameStateData.WhitePieceGraveyard, gameStateData.BlackPieceGraveyard, enPassantTargetSquare,
             gameStateData.isAgainstAi, gameStateData.aiPlayerColor, gameStateData.humanPlayerColor, gameStateData.stockFishDepth, gameStateData.isAnalysisBoard, gameStateData.keepWhitePerspective);
             gameState.isThereAnyActiveGame = true;
