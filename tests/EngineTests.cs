@@ -62,25 +62,17 @@ public class EngineTests
         using Play play = new Play();
         StockFishInterpreter interpreter = play.gameState.stockFish.stockFishInterpreter;
         play.Run("press Analysis");
-        play.LoadFen("r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1");
-        interpreter.CharToBoardCordinate("e1g1");
-        play.host.RunFrames(0.1);
-        Assert.StartsWith("r3k2r/8/8/8/8/8/8/R4RK1 b kq", play.Fen());
-        Assert.Equal("1.O-O", play.Pgn);
-        play.AssertDrawnAsHeld();
-
-        play.LoadFen("8/4P2k/8/8/8/8/8/4K3 w - - 0 1");
-        interpreter.CharToBoardCordinate("e7e8q");
-        play.host.RunFrames(0.1);
-        Assert.StartsWith("4Q3/7k/8/8/8/8/8/4K3 b", play.Fen());
-        Assert.Equal("1.e8=Q", play.Pgn);
-        play.AssertDrawnAsHeld();
-
-        play.LoadFen("rnbqkbnr/ppp1p1pp/8/3pPp2/8/8/PPPP1PPP/RNBQKBNR w KQkq f6 0 3");
-        interpreter.CharToBoardCordinate("e5f6");
-        play.host.RunFrames(0.1);
-        Assert.StartsWith("rnbqkbnr/ppp1p1pp/5P2/3p4/8/8/PPPP1PPP/RNBQKBNR b KQkq", play.Fen());
-        Assert.Equal("1.exf6", play.Pgn);
-        play.AssertDrawnAsHeld();
+        foreach (string[] move in new[] {
+            new[] { "r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1", "e1g1", "r3k2r/8/8/8/8/8/8/R4RK1 b kq", "1.O-O" },
+            new[] { "8/4P2k/8/8/8/8/8/4K3 w - - 0 1", "e7e8q", "4Q3/7k/8/8/8/8/8/4K3 b", "1.e8=Q" },
+            new[] { "rnbqkbnr/ppp1p1pp/8/3pPp2/8/8/PPPP1PPP/RNBQKBNR w KQkq f6 0 3", "e5f6", "rnbqkbnr/ppp1p1pp/5P2/3p4/8/8/PPPP1PPP/RNBQKBNR b KQkq", "1.exf6" } })
+        {
+            play.LoadFen(move[0]);
+            interpreter.CharToBoardCordinate(move[1]);
+            play.host.RunFrames(0.1);
+            Assert.StartsWith(move[2], play.Fen());
+            Assert.Equal(move[3], play.Pgn);
+            play.AssertDrawnAsHeld();
+        }
     }
 }

@@ -109,14 +109,7 @@ public class Play : IDisposable
     public void Dispose()
     {
         host.RunFrames(0.05);
-        try
-        {
-            gameState.stockFish.Quit();
-        }
-        catch (Exception)
-        {
-            // The engine was already stopped by the test.
-        }
+        gameState.stockFish.Quit();
         host.RunFrames(0.05);
         PlayerLoop.Clear();
     }

@@ -7,6 +7,8 @@ public class TwoPlayerTests
     {
         using Play play = new Play();
         play.Run("press Start");
+        play.Clicks("e7");
+        Assert.DoesNotContain("*", play.host.Picture());
         play.Clicks("e2 e4 e7 e5 g1 f3 b8 c6 f1 c4 f8 c5 e1 g1");
         Assert.Equal("1.e4 e5 2.Nf3 Nc6 3.Bc4 Bc5 4.O-O", play.Pgn);
         Assert.StartsWith("r1bqk1nr/pppp1ppp/2n5/2b1p3/2B1P3/5N2/PPPP1PPP/RNBQ1RK1 b kq", play.Fen());
