@@ -50,7 +50,7 @@ namespace UnityEngine
         {
             return PlayerLoop.Objects.Where(o => o.activeInHierarchy)
                 .Select(o => o.GetComponent<BoxCollider2D>())
-                .Where(c => c != null && c.enabled && c.Contains(point))
+                .Where(c => c != null && c.Contains(point))
                 .OrderBy(c => c.transform.position.z).FirstOrDefault();
         }
     }

@@ -11,8 +11,7 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         private static readonly List<GameObject> objects = new List<GameObject>();
-        private static List<Coroutine> nextFrame = new List<Coroutine>();
-        private static List<Coroutine> endOfFrame = new List<Coroutine>();
+        private static List<Coroutine> waiting = new List<Coroutine>();
         internal static bool quitRequested;
 
         /// <summary>
@@ -30,8 +29,7 @@ namespace UnityEngine
         public static void Clear()
         {
             objects.Clear();
-            nextFrame.Clear();
-            endOfFrame.Clear();
+            waiting.Clear();
             quitRequested = false;
             Input.mouseDown = false;
         }
@@ -67,9 +65,9 @@ namespace UnityEngine
             {
                 Send(behaviour, "Update");
             }
-            List<Coroutine> resumed = nextFrame.Concat(endOfFrame).ToList();
-            nextFrame = new List<Coroutine>();
-            endOfFrame = new List<Coroutine>();
+            // Whatever a coroutine yields, it resumes after this frame's Updates.
+            List<Coroutine> resumed = waiting;
+            waiting = new List<Coroutine>();
             foreach (Coroutine coroutine in resumed)
             {
                 Step(coroutine);
@@ -90,8 +88,7 @@ namespace UnityEngine
 
         private static List<MonoBehaviour> ActiveBehaviours()
         {
-            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>())
-                .Where(b => b.enabled).ToList();
+            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
         }
 
         /// <summary>
@@ -133,7 +130,7 @@ namespace UnityEngine
             }
             if (running)
             {
-                (coroutine.routine.Current is WaitForEndOfFrame ? endOfFrame : nextFrame).Add(coroutine);
+                waiting.Add(coroutine);
             }
         }
     }

@@ -149,13 +149,11 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public class Coroutine
     {
         internal IEnumerator routine;
-        internal MonoBehaviour owner;
     }
 
     public class MonoBehaviour : Behaviour
@@ -164,7 +162,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            Coroutine coroutine = new Coroutine { routine = routine, owner = this };
+            Coroutine coroutine = new Coroutine { routine = routine };
             PlayerLoop.Step(coroutine);
             return coroutine;
         }
@@ -358,7 +356,7 @@ namespace UnityEngine
         /// </summary>
         public static int Range(int minInclusive, int maxExclusive)
         {
-            return maxExclusive <= minInclusive ? minInclusive : random.Next(minInclusive, maxExclusive);
+            return random.Next(minInclusive, maxExclusive);
         }
     }
 
