@@ -14,8 +14,9 @@ public class StockFish
     public StockFish(string stockfishPath, GameState gs)
     {
         gameState = gs;
-        InitializeStockFish(stockfishPath);
+        // The interpreter exists before the engine starts, so its first output line has a reader.
         stockFishInterpreter = new StockFishInterpreter(gameState);
+        InitializeStockFish(stockfishPath);
     }
 
     public void InitializeStockFish(string stockfishPath)
