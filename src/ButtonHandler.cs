@@ -90,8 +90,8 @@ public class ButtonHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Each promotion button first reports the move with its letter to GameState, then swaps the
-    /// pawn's piece type using the same numeric code the sprite buttons use (Q 2, B 3, N 4, R 5).
+    /// Each promotion button first swaps the pawn's piece type using the same numeric code the
+    /// sprite buttons use (Q 2, B 3, N 4, R 5), then reports the move with its letter to GameState.
     /// </summary>
     public void QueenPressed()
     {
@@ -99,8 +99,8 @@ public class ButtonHandler : MonoBehaviour
         // set up does nothing.
         if(pawn != null)
         {
-            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'Q');
             pawn.PawnPromotion(pawn, 2, true);
+            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'Q');
             Debug.Log("Queen pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
         }
@@ -110,8 +110,8 @@ public class ButtonHandler : MonoBehaviour
     {
         if(pawn != null)
         {
-            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'N');
             pawn.PawnPromotion(pawn, 4, true);
+            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'N');
             Debug.Log("Knight pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
         }
@@ -121,8 +121,8 @@ public class ButtonHandler : MonoBehaviour
     {
         if(pawn != null)
         {
-            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'B');
             pawn.PawnPromotion(pawn, 3, true);
+            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'B');
             Debug.Log("Bishop pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
         }
@@ -132,8 +132,8 @@ public class ButtonHandler : MonoBehaviour
     {
         if(pawn != null)
         {
-            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'R');
             pawn.PawnPromotion(pawn, 5, true);
+            gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'R');
             Debug.Log("Rook pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
         }

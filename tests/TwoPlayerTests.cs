@@ -86,5 +86,13 @@ public class TwoPlayerTests
         Assert.Contains(" 8  r  n  b  q  k  .  .  N  8", play.host.Picture());
         Assert.Contains(" 7  .  p  p  p  p  *  .  .  7", play.host.Picture());
         Assert.Contains(" 6  p  .  .  .  .  n  *  .  6", play.host.Picture());
+
+        // The pawn is a queen before the turn passes, so the mate it gives is seen.
+        play.Run("press Menu", "press Analysis");
+        play.LoadFen("k7/2P5/1K6/8/8/8/8/8 w - - 0 1");
+        play.Clicks("c7 c8");
+        play.Run("press Queen");
+        Assert.Contains("ReasonText: Đen bị chiếu bí", play.host.Picture());
+        Assert.EndsWith("1.c8=Q#", play.Pgn);
     }
 }
