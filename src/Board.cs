@@ -631,9 +631,8 @@ public class Board: MonoBehaviour
         boardStates.Push(boardState);
     }
     /// <summary>
-    /// Full undo from a BoardState snapshot. The board is emptied and every saved piece is revived
-    /// from the graveyard by key. This relies on DeleteBoard leaving those keys available in the
-    /// graveyard tables.
+    /// Full undo from a BoardState snapshot. The board is emptied, which also destroys the
+    /// graveyards, so every saved piece is created again under its own key.
     /// </summary>
     public void UnmakeMove()
     {
@@ -649,11 +648,11 @@ public class Board: MonoBehaviour
         //load the last state
         foreach (var piece in boardState.whitePieces)
         {
-            this.InitPiece(piece.pieceType, piece.color, piece.position.Row, piece.position.Column, piece.hasMoved, piece.key);
+            this.Load_Initialize(piece.pieceType, piece.color, piece.position.Row, piece.position.Column, piece.hasMoved, piece.key);
         }
         foreach (var piece in boardState.blackPieces)
         {
-            this.InitPiece(piece.pieceType, piece.color, piece.position.Row, piece.position.Column, piece.hasMoved, piece.key);
+            this.Load_Initialize(piece.pieceType, piece.color, piece.position.Row, piece.position.Column, piece.hasMoved, piece.key);
         }
         if (boardState.whiteEnpassantPos != null)
         {
@@ -921,8 +920,8 @@ public class Board: MonoBehaviour
     }
     /// <summary>
     /// The landing square is empty in en passant, so the captured pawn comes from the handler. In a
-    /// simulation it stays in the live piece table and is only sent to the graveyard. If the
-    /// handler has no pawn, the method returns before chesspiece.position is updated.
+    /// simulation only the given board loses it. If the handler has no pawn, the method returns
+    /// before chesspiece.position is updated.
     /// </summary>
     public void BoardEnpassant(Position from, Position to, Position[,] board, Chesspiece chesspiece, bool isSimulate = false)
     {
@@ -937,8 +936,15 @@ public class Board: MonoBehaviour
                 if (!isSimulate)
                 {
                     DeletePiece(enpassantPiece.position);
+                    DestroyPieceObject(board[enpassantPiece.position.Row, enpassantPiece.position.Column].piece);
                 }
-                DestroyPieceObject(board[enpassantPiece.position.Row, enpassantPiece.position.Column].piece);
+                else
+                {
+                    // A copied board holds a clone of the pawn, so only that board's square is
+                    // cleared; the live board, tables and graveyard stay as they are.
+                    Destroy(board[enpassantPiece.position.Row, enpassantPiece.position.Column].piece.gameObject);
+                    board[enpassantPiece.position.Row, enpassantPiece.position.Column].piece = null;
+                }
             }
             else
             {
@@ -1834,10 +1840,10 @@ public class Board: MonoBehaviour
     #region LoadPosition
     /// <summary>
     /// Expects all six space-separated FEN fields, with the pieces placed on an already empty
-    /// board. Missing fields or an unknown piece letter throw, and the error is shown on the error
-    /// panel. Pieces placed before the failure stay on the board.
+    /// board. Missing fields or an unknown piece letter throw, the error is shown on the error
+    /// panel and false is returned. Pieces placed before the failure stay on the board.
     /// </summary>
-    public void LoadPositionFromFEN(string fen)
+    public bool LoadPositionFromFEN(string fen)
     {
         try
         {
@@ -1900,11 +1906,13 @@ public class Board: MonoBehaviour
             {
                 FlipBoard(true);
             }
+            return true;
         }
         catch (Exception e)
         {
             Debug.Log("Error: " + e.Message);
             errorPanel.SetErrorPanel(e.Message);
+            return false;
         }
     }
 

@@ -28,10 +28,15 @@ public class FEN_InputPanel : MonoBehaviour
             }
             Debug.Log("FEN: " + fen.Trim());
         
-            // The old pieces are removed before the new position is loaded; if parsing throws, the
-            // board is left empty and the error is only logged.
+            // The old pieces are removed before the new position is loaded; if parsing fails, the
+            // position that was on the board is loaded again.
+            string previousFen = board.BoardToFENString(false);
             board.DeleteBoard();
-            board.LoadPositionFromFEN(fen.Trim());
+            if(!board.LoadPositionFromFEN(fen.Trim()))
+            {
+                board.DeleteBoard();
+                board.LoadPositionFromFEN(previousFen);
+            }
             // The checkmate test runs on the loaded position so a finished position is reported at
             // once.
             board.gameState.IsCheckMate(board.gameState.currentPlayer);

@@ -31,22 +31,11 @@ public class FileHandler
             // deleted.
             GameStateData gameStateData = (GameStateData)serializer.ReadObject(stream);
 
-            board.DeleteBoard();
-            // Deserialize the GameStateData object
-            board.tempIsWhiteTurn = gameStateData.isWhiteTurn;
-
-            board.temp_isBoardFlipped = gameStateData.isBoardFlipped;
-            board.PGN = gameStateData.PGN;
-            board.pgnNumber = gameStateData.pgnNumber;
-            // A Stack built from a list pops the last item first; reversing restores the saved pop
-            // order, because the list was filled from the stack in pop order at save time.
-            gameStateData.MiniBoardStates.Reverse();
-            board.miniBoardStates = new Stack<MiniBoardState>(gameStateData.MiniBoardStates);
-
             // Load the game state of board
             string[] components = gameStateData.FEN.Split(' ');
             // The FEN must have all six space-separated fields, or the indexing throws and the
-            // catch shows the error.
+            // catch shows the error; like the move list below, this is read before the board is
+            // deleted.
             string positions = components[0];
             string activeColor = components[1];
             string castlingRights = components[2];
@@ -55,6 +44,19 @@ public class FileHandler
             string fullMoveNumber = components[5];
             board.halfMoveClock = int.Parse(halfMoveClock);
             board.fullMoveClock = int.Parse(fullMoveNumber);
+            // A Stack built from a list pops the last item first; reversing restores the saved pop
+            // order, because the list was filled from the stack in pop order at save time.
+            gameStateData.MiniBoardStates.Reverse();
+
+            board.DeleteBoard();
+            // Deserialize the GameStateData object
+            board.tempIsWhiteTurn = gameStateData.isWhiteTurn;
+
+            board.temp_isBoardFlipped = gameStateData.isBoardFlipped;
+            board.PGN = gameStateData.PGN;
+            board.pgnNumber = gameStateData.pgnNumber;
+            board.miniBoardStates = new Stack<MiniBoardState>(gameStateData.MiniBoardStates);
+
             // Only the en passant square and the clocks are taken from the FEN; pieces come from
             // the saved piece lists.
             board.LoadGameState(gameStateData.WhitePieces, gameStateData.BlackPieces, gameStateData.WhitePieceGraveyard, gameStateData.BlackPieceGraveyard, enPassantTargetSquare,
@@ -122,8 +124,9 @@ public class FileHandler
         }
         catch (System.Exception ex)
         {
-            // Save errors are only logged; no error panel is shown.
+            // Save errors are logged and shown on the error panel.
             Debug.LogError(ex);
+            errorPanel.SetErrorPanel("An error occurred while saving the game state: " + ex.Message);
         }
     }
 
@@ -262,8 +265,14 @@ public class FileHandler
             string[] lines = fileContent.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.None);
             string FEN = lines.Length > 0 ? lines[0] : string.Empty;
             Debug.Log("FEN: " + FEN);
+            // A line that fails to parse puts the position that was on the board back.
+            string previousFen = board.BoardToFENString(false);
             board.DeleteBoard();
-            board.LoadPositionFromFEN(FEN);
+            if (!board.LoadPositionFromFEN(FEN))
+            {
+                board.DeleteBoard();
+                board.LoadPositionFromFEN(previousFen);
+            }
             gameState.isThereAnyActiveGame = true;
             // Checks for mate or stalemate at once, since the loaded position may already be over.
             gameState.IsCheckMate(gameState.currentPlayer);

@@ -78,6 +78,7 @@ public class FirstMenuPanel : MonoBehaviour
         {
             utilsPanelScript.evaluation.SetActive(true);
             utilsPanelScript.moveSuggestion.SetActive(true);
+            utilsPanelScript.misc.SetActive(true);
             loadFENButton.SetActive(true);
             FEN_InputPanel.SetActive(true);
         }

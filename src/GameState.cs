@@ -12,9 +12,10 @@ public class GameState : MonoBehaviour
     public int humanPlayerColor = Constant.WHITE;
     public int aiPlayerColor = Constant.BLACK;
     /// <summary>
-    /// Path under Application.dataPath; if the file is absent, StockFish creation fails.
+    /// Path under Application.dataPath; if the file is absent, StockFish creation fails. It is
+    /// read when the engine starts, since Unity refuses dataPath in a component's constructor.
     /// </summary>
-    private string stockFishPath = Path.Combine(Application.dataPath, "StockFish/stockfish-windows-x86-64-sse41-popcnt.exe");
+    private string stockFishPath => Path.Combine(Application.dataPath, "StockFish/stockfish-windows-x86-64-sse41-popcnt.exe");
     public bool isGameOver;
     public bool isWhiteTurn = true;
     public bool keepWhitePerspective = true;

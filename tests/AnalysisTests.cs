@@ -51,6 +51,9 @@ public class AnalysisTests
             interpreter.ReadData("info depth 12 seldepth 14 multipv 1 score mate 6 nodes 9000 nps 90000 tbhits 0 time 100 pv e1d2");
             play.host.RunFrames(0.05);
             Assert.Equal(sign + "999", Shown(play, "Evaluation"));
+            interpreter.ReadData("info depth 12 seldepth 14 multipv 1 score mate -6 nodes 9000 nps 90000 tbhits 0 time 100 pv e1d2");
+            play.host.RunFrames(0.05);
+            Assert.Equal((whiteToMove ? "-" : "") + "999", Shown(play, "Evaluation"));
         }
     }
 

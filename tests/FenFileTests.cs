@@ -26,5 +26,9 @@ public class FenFileTests
 
         play.Run("press LoadFEN", path + ".missing");
         Assert.Contains("ErrorText: An error occurred while reading the file: Could not find file", play.host.Picture());
+        File.WriteAllText(path + ".txt", "8/8/8/4x3/8/8/8/8 w - - 0 1");
+        play.Run("press LoadFEN", path + ".txt");
+        Assert.Equal(fen, play.Fen());
+        play.AssertDrawnAsHeld();
     }
 }

@@ -29,6 +29,8 @@ public class FenTests
         play.Run("press Analysis");
         play.LoadFen("rnbqkbnr/ppppxppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1");
         Assert.Contains("ErrorText: The given key 'x' was not present in the dictionary.", play.host.Picture());
+        Assert.StartsWith("rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w", play.Fen());
+        play.AssertDrawnAsHeld();
         play.Run("press CloseError");
         Assert.DoesNotContain("[Error]", play.host.Picture());
         play.LoadFen("rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w");

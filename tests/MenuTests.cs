@@ -29,6 +29,7 @@ public class MenuTests
         Assert.Contains("[FEN_InputPanel]", play.host.Picture());
         Assert.Contains("(LoadFEN)", play.host.Picture());
         Assert.Contains("Evaluation:", play.host.Picture());
+        Assert.Contains("MiscGroup:", play.host.Picture());
     }
 
     [Fact]

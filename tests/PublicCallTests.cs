@@ -13,6 +13,21 @@ public class PublicCallTests
         play.Run("send Game MakeBestMove");
         Assert.StartsWith("4k3/8/8/3P4/8/8/8/4K3", play.Fen());
         play.AssertDrawnAsHeld();
+        play.Clicks("d5");
+        Assert.Contains(" 6  .  .  .  *  .", play.host.Picture());
+    }
+
+    [Fact]
+    public void UnmakeMovePutsBackThePositionThatSaveStateKept()
+    {
+        using Play play = new Play();
+        play.Run("press Analysis");
+        play.Clicks("e2 e4");
+        play.Run("send Game SaveState");
+        play.Clicks("e7 e5 g1 f3");
+        play.Run("send Game UnmakeMove");
+        Assert.StartsWith("rnbqkbnr/pppppppp/8/8/4P3/8/PPPP1PPP/RNBQKBNR b", play.Fen());
+        play.AssertDrawnAsHeld();
     }
 
     [Fact]

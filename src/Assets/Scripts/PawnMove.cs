@@ -33,15 +33,14 @@ namespace Assets.Scripts {
         }
 
         /// <summary>
-        /// Direction comes from orientation and colour. White moves south on a flipped board and
-        /// north otherwise. Any other case, including a white pawn when it is not white's turn,
-        /// takes the opposite branch.
+        /// Direction comes from orientation and colour alone, whoever's turn it is. White moves
+        /// south on a flipped board and north otherwise; black takes the opposite branch.
         /// </summary>
         public static void move(Chesspiece chesspiece, Position[,] board) {
             allPossibleMoves.Clear();
 
             if (boardObj.isBoardFlipped) {
-                if (gameState.isWhiteTurn && chesspiece.color == Player.WHITE) {
+                if (chesspiece.color == Player.WHITE) {
                     findPossibleMove(chesspiece, Direction.SOUTH, board);
                     findPossibleAttackMove(chesspiece, Direction.SOUTH_EAST, board);
                     findPossibleAttackMove(chesspiece, Direction.SOUTH_WEST, board);
@@ -52,7 +51,7 @@ namespace Assets.Scripts {
                 }
 
             } else {
-                if (gameState.isWhiteTurn && chesspiece.color == Player.WHITE) {
+                if (chesspiece.color == Player.WHITE) {
                     findPossibleMove(chesspiece, Direction.NORTH, board);
                     findPossibleAttackMove(chesspiece, Direction.NORTH_EAST, board);
                     findPossibleAttackMove(chesspiece, Direction.NORTH_WEST, board);

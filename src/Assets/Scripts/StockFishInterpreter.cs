@@ -56,9 +56,10 @@ namespace Assets.Scripts
                 // "bestmove" with nothing after it would throw here.
                 String[] dataParts = data.Split(' ');
                 String bestMove = dataParts[1];
-                // Against the AI, the move is played on the board. The analysis UI is only updated
-                // when not playing the AI.
-                if (gameState.GetAgainstAI())
+                // Against the AI, the move is played on the board; "(none)", sent when the side has
+                // no legal move, plays nothing. The analysis UI is only updated when not playing
+                // the AI.
+                if (gameState.GetAgainstAI() && bestMove != "(none)")
                 {
                     CharToBoardCordinate(bestMove);
                 }
@@ -94,9 +95,9 @@ namespace Assets.Scripts
                     //set to max evaluation
                     UnityMainThreadDispatcher.Enqueue(() =>
                     {
-                        // A mate score becomes a fixed ±999 so the display shows a maximal
-                        // advantage. The mate distance is dropped.
-                        float mateVal = 999.0f;
+                        // A mate score becomes a fixed 999 for the side to move, or -999 when
+                        // that side is the one getting mated. The mate distance is dropped.
+                        float mateVal = data.Contains("mate -") ? -999.0f : 999.0f;
                         // The score is read from the side to move, so when it is Black's turn it
                         // is negated to give White's view.
                         if (!gameState.isWhiteTurn)
