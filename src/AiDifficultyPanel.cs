@@ -1,3 +1,4 @@
+using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -33,13 +34,12 @@ public class AiDifficultyPanel : MonoBehaviour
         }
     }
     
-    // 8 for white, 16 for black
     public void WhiteSide()
     {
         // aiDifficulty is only set by the difficulty buttons; reaching this panel without one
         // leaves the depth at 0.
         gameState.stockFishDepth = aiDifficulty;
-        gameState.NewGameAgainstAI(8);
+        gameState.NewGameAgainstAI(Player.WHITE);
         pickSidePanel.SetActive(false);
         MainMenuPanel.SetActive(true);
         utilsPanel.SetActive(true);
@@ -51,7 +51,7 @@ public class AiDifficultyPanel : MonoBehaviour
     public void BlackSide()
     {
         gameState.stockFishDepth = aiDifficulty;
-        gameState.NewGameAgainstAI(16);
+        gameState.NewGameAgainstAI(Player.BLACK);
         pickSidePanel.SetActive(false);
         MainMenuPanel.SetActive(true);
         utilsPanel.SetActive(true);

@@ -79,22 +79,22 @@ public class Board: MonoBehaviour
         char piece = ' ';
         switch (pieceType)
         {
-            case 4:
+            case (int)PieceType.Knight:
                 piece = 'N';
                 break;
-            case 3:
+            case (int)PieceType.Bishop:
                 piece = 'B';
                 break;
-            case 5:
+            case (int)PieceType.Rook:
                 piece = 'R';
                 break;
-            case 2:
+            case (int)PieceType.Queen:
                 piece = 'Q';
                 break;
-            case 1:
+            case (int)PieceType.King:
                 piece = 'K';
                 break;
-            case 6:
+            case (int)PieceType.Pawn:
                 piece = ' ';
                 break;
         }
@@ -456,15 +456,14 @@ public class Board: MonoBehaviour
         // before this move.
         miniBoardState.SetEnpassantPos(enpasantHandler.GetWhitePawn(), enpasantHandler.GetBlackPawn());
 
-        // 2 and 3 are the ShortCastle and LongCastle values that UnmakeMiniMove switches on. The
-        // king is still on its start square here, so the rook is found by the fixed corner lookup
-        // in SaveShortCastle and SaveLongCastle.
-        if (moveType == 2)
+        // The king is still on its start square here, so the rook is found by the fixed corner
+        // lookup in SaveShortCastle and SaveLongCastle.
+        if (moveType == (int)MoveType.ShortCastle)
         {
             Chesspiece king = Positions[fatherPiece.Row, fatherPiece.Column].piece;
             SaveShortCastle(miniBoardState, king);
         }
-        if (moveType == 3)
+        if (moveType == (int)MoveType.LongCastle)
         {
             Chesspiece king = Positions[fatherPiece.Row, fatherPiece.Column].piece;
             SaveLongCastle(miniBoardState, king);

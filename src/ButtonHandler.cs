@@ -56,9 +56,8 @@ public class ButtonHandler : MonoBehaviour
     public void PlayWithAiButtonPressed()
     {
         
-        // 8 is the white side code, as in AiDifficultyPanel; this path keeps whatever engine depth
-        // was last set.
-        gameState.NewGameAgainstAI(8);
+        // This path keeps whatever engine depth was last set.
+        gameState.NewGameAgainstAI(Player.WHITE);
     }
     
     public void SaveButtonPressed()
@@ -90,8 +89,8 @@ public class ButtonHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Each promotion button first swaps the pawn's piece type using the same numeric code the
-    /// sprite buttons use (Q 2, B 3, N 4, R 5), then reports the move with its letter to GameState.
+    /// Each promotion button first swaps the pawn's piece type, then reports the move with its
+    /// letter to GameState.
     /// </summary>
     public void QueenPressed()
     {
@@ -99,7 +98,7 @@ public class ButtonHandler : MonoBehaviour
         // set up does nothing.
         if(pawn != null)
         {
-            pawn.PawnPromotion(pawn, 2, true);
+            pawn.PawnPromotion(pawn, Piece.QUEEN, true);
             gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'Q');
             Debug.Log("Queen pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
@@ -110,7 +109,7 @@ public class ButtonHandler : MonoBehaviour
     {
         if(pawn != null)
         {
-            pawn.PawnPromotion(pawn, 4, true);
+            pawn.PawnPromotion(pawn, Piece.KNIGHT, true);
             gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'N');
             Debug.Log("Knight pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
@@ -121,7 +120,7 @@ public class ButtonHandler : MonoBehaviour
     {
         if(pawn != null)
         {
-            pawn.PawnPromotion(pawn, 3, true);
+            pawn.PawnPromotion(pawn, Piece.BISHOP, true);
             gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'B');
             Debug.Log("Bishop pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();
@@ -132,7 +131,7 @@ public class ButtonHandler : MonoBehaviour
     {
         if(pawn != null)
         {
-            pawn.PawnPromotion(pawn, 5, true);
+            pawn.PawnPromotion(pawn, Piece.ROOK, true);
             gameState.SwitchTurn(pawnPromotionManager.moveType, pawnPromotionManager.from, pawnPromotionManager.to, pawn, 'R');
             Debug.Log("Rook pressed");
             pawnPromotionManager.ClosePawnPromotionPanel();

@@ -135,33 +135,27 @@ public class MoveManager : MonoBehaviour
 
         switch (chesspiece.pieceType)
         {
-            //king
-            case 1:
+            case Piece.KING:
                 KingMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(KingMove.getAllPossibleMoves());
                 break;
-            //Queen
-            case 2:
+            case Piece.QUEEN:
                 QueenMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(QueenMove.getAllPossibleMoves());
                 break;
-            //Bishop
-            case 3:
+            case Piece.BISHOP:
                 BishopMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(BishopMove.getAllPossibleMoves());
                 break;
-            //Knight
-            case 4:
+            case Piece.KNIGHT:
                 KnightMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(KnightMove.getAllPossibleMoves());
                 break;
-            //Rook
-            case 5:
+            case Piece.ROOK:
                 RookMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(RookMove.getAllPossibleMoves());
                 break;
-            //Pawn
-            case 6:
+            case Piece.PAWN:
                 PawnMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(PawnMove.getAllPossibleMoves());
                 break;
@@ -211,7 +205,7 @@ public class MoveManager : MonoBehaviour
                 currentMoveTile.name = "MoveTile";
             }
 
-            int movePlateType = 0;
+            int movePlateType = Position.normalMove;
             if (Positions[possibleMoveTo.Row, possibleMoveTo.Column].piece != null)
             {
                 movePlateType = (int)Position.capture;
@@ -300,38 +294,32 @@ public class MoveManager : MonoBehaviour
 
         switch (chesspiece.pieceType)
         {
-            //King
-            case 1:
+            case Piece.KING:
                 KingMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(KingMove.getAllPossibleMoves());
                 GenerateMoves(chesspiece, render);
                 break;
-            //Queen
-            case 2:
+            case Piece.QUEEN:
                 QueenMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(QueenMove.getAllPossibleMoves());
                 GenerateMoves(chesspiece, render);
                 break;
-            //Bishop
-            case 3:
+            case Piece.BISHOP:
                 BishopMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(BishopMove.getAllPossibleMoves());
                 GenerateMoves(chesspiece, render);
                 break;
-            //Knight
-            case 4:
+            case Piece.KNIGHT:
                 KnightMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(KnightMove.getAllPossibleMoves());
                 GenerateMoves(chesspiece, render);
                 break;
-            //Rook
-            case 5:
+            case Piece.ROOK:
                 RookMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(RookMove.getAllPossibleMoves());
                 GenerateMoves(chesspiece, render);
                 break;
-            //Pawn
-            case 6:
+            case Piece.PAWN:
                 PawnMove.move(chesspiece, Positions);
                 GetAllPossibleMoves(PawnMove.getAllPossibleMoves());
                 GenerateMoves(chesspiece, render);

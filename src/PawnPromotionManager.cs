@@ -64,11 +64,11 @@ public class PawnPromotionManager : MonoBehaviour
         if (PawnPromotionPanel != null && UICanvas != null)
         {
             Vector2 pawnPosition = pawn.transform.position;
-            if(!boardObj.isBoardFlipped && pawn.color == 16)
+            if(!boardObj.isBoardFlipped && pawn.color == Player.BLACK)
             {
                 yOffset = 1f;
             }
-            if(boardObj.isBoardFlipped && pawn.color == 8)
+            if(boardObj.isBoardFlipped && pawn.color == Player.WHITE)
             {
                 yOffset = 1f;
             }
@@ -90,24 +90,22 @@ public class PawnPromotionManager : MonoBehaviour
 
     public void LoadButton(int color)
     {
-        // Sprite codes are 2 queen, 4 knight, 3 bishop, 5 rook, the same codes ButtonHandler
-        // passes to PawnPromotion.
         SpriteManager spriteManager = GameObject.Find("Game").GetComponent<SpriteManager>();
         if(QueenButton != null)
         {
-            QueenButton.GetComponent<Image>().sprite = spriteManager.getSprite(2, color);
+            QueenButton.GetComponent<Image>().sprite = spriteManager.getSprite(Piece.QUEEN, color);
         }
         if(KnightButton != null)
         {
-            KnightButton.GetComponent<Image>().sprite = spriteManager.getSprite(4, color);
+            KnightButton.GetComponent<Image>().sprite = spriteManager.getSprite(Piece.KNIGHT, color);
         }
         if(BishopButton != null)
         {
-            BishopButton.GetComponent<Image>().sprite = spriteManager.getSprite(3, color);
+            BishopButton.GetComponent<Image>().sprite = spriteManager.getSprite(Piece.BISHOP, color);
         }
         if(RookButton != null)
         {
-            RookButton.GetComponent<Image>().sprite = spriteManager.getSprite(5, color);
+            RookButton.GetComponent<Image>().sprite = spriteManager.getSprite(Piece.ROOK, color);
         }
     }
 

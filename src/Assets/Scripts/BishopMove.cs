@@ -76,12 +76,12 @@ namespace Assets.Scripts
                     {
                         break;
                     }
-                    moveTo.moveType = 1;
+                    moveTo.moveType = Position.capture;
                     moveTo.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(moveTo);
                     break;
                 }
-                moveTo.moveType = 0;
+                moveTo.moveType = Position.normalMove;
                 moveTo.fatherPos = new Position(chesspiece.position);
                 allPossibleMoves.Add(moveTo);
             }

@@ -318,7 +318,7 @@ namespace Assets.Scripts
             //This is the part where engine prefers pawn skip moves
             foreach (Position move in possibleMoves)
             {
-                if (move.moveType == 5)
+                if (move.moveType == Position.pawnSkip)
                 {
                     bestMove = move;
                     return bestMove;
@@ -341,11 +341,9 @@ namespace Assets.Scripts
                 return;
             }
 
-            //Arbitrary numbers for move types. Just chose to be random ints
-            //but can be set to anything
             switch (move.moveType)
             {
-                case 0:
+                case Position.normalMove:
                     NormalMove(
                         move.fatherPos,
                         new Position(move.Row, move.Column),
@@ -353,20 +351,20 @@ namespace Assets.Scripts
                         boardObj.Positions[move.fatherPos.Row, move.fatherPos.Column].piece
                     );
                     break;
-                case 1:
+                case Position.capture:
                     AttackMove(
                         move.fatherPos,
                         new Position(move.Row, move.Column),
                         boardObj.Positions
                     );
                     break;
-                case 2:
+                case Position.shortCastle:
                     ShortCastle(boardObj.Positions, boardObj.Positions[move.fatherPos.Row, move.fatherPos.Column].piece);
                     break;
-                case 3:
+                case Position.longCastle:
                     LongCastle(boardObj.Positions, boardObj.Positions[move.fatherPos.Row, move.fatherPos.Column].piece);
                     break;
-                case 4:
+                case Position.enpassant:
                     EnpassantMove(
                         move.fatherPos,
                         new Position(move.Row, move.Column),
@@ -374,7 +372,7 @@ namespace Assets.Scripts
                         boardObj.Positions[move.fatherPos.Row, move.fatherPos.Column].piece
                     );
                     break;
-                case 5:
+                case Position.pawnSkip:
                     PawmSkip(
                         move.fatherPos,
                         new Position(move.Row, move.Column),
@@ -413,7 +411,7 @@ namespace Assets.Scripts
 
             switch (chosenMove.moveType)
             {
-                case 0:
+                case Position.normalMove:
                     NormalMove(
                         chosenMove.fatherPos,
                         new Position(chosenMove.Row, chosenMove.Column),
@@ -421,20 +419,20 @@ namespace Assets.Scripts
                         boardObj.Positions[chosenMove.fatherPos.Row, chosenMove.fatherPos.Column].piece
                     );
                     break;
-                case 1:
+                case Position.capture:
                     AttackMove(
                         chosenMove.fatherPos,
                         new Position(chosenMove.Row, chosenMove.Column),
                         boardObj.Positions
                     );
                     break;
-                case 2:
+                case Position.shortCastle:
                     ShortCastle(boardObj.Positions, boardObj.Positions[chosenMove.fatherPos.Row, chosenMove.fatherPos.Column].piece);
                     break;
-                case 3:
+                case Position.longCastle:
                     LongCastle(boardObj.Positions, boardObj.Positions[chosenMove.fatherPos.Row, chosenMove.fatherPos.Column].piece);
                     break;
-                case 4:
+                case Position.enpassant:
                     EnpassantMove(
                         chosenMove.fatherPos,
                         new Position(chosenMove.Row, chosenMove.Column),
@@ -442,7 +440,7 @@ namespace Assets.Scripts
                         boardObj.Positions[chosenMove.fatherPos.Row, chosenMove.fatherPos.Column].piece
                     );
                     break;
-                case 5:
+                case Position.pawnSkip:
                     PawmSkip(
                         chosenMove.fatherPos,
                         new Position(chosenMove.Row, chosenMove.Column),

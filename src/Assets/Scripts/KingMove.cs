@@ -69,28 +69,26 @@ namespace Assets.Scripts {
         public static void AddShortCastle(Chesspiece chesspiece) {
             Position pos;
             if (isBoardFlipped) {
-                // The colour is compared with a raw number here, while the legality checks use
-                // Player.BLACK and Player.WHITE.
-                if (chesspiece.color == 16) {
+                if (chesspiece.color == Player.BLACK) {
                     pos = new Position(0, 1);
-                    pos.moveType = 2;
+                    pos.moveType = Position.shortCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 } else {
                     pos = new Position(7, 1);
-                    pos.moveType = 2;
+                    pos.moveType = Position.shortCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 }
             } else {
-                if (chesspiece.color == 8) {
+                if (chesspiece.color == Player.WHITE) {
                     pos = new Position(0, 6);
-                    pos.moveType = 2;
+                    pos.moveType = Position.shortCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 } else {
                     pos = new Position(7, 6);
-                    pos.moveType = 2;
+                    pos.moveType = Position.shortCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 }
@@ -105,26 +103,26 @@ namespace Assets.Scripts {
         /// </summary>
         public static void AddLongCastle(Chesspiece chesspiece) {
             if (isBoardFlipped) {
-                if (chesspiece.color == 16) {
+                if (chesspiece.color == Player.BLACK) {
                     Position pos = new Position(0, 5);
-                    pos.moveType = 3;
+                    pos.moveType = Position.longCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 } else {
                     Position pos = new Position(7, 5);
-                    pos.moveType = 3;
+                    pos.moveType = Position.longCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 }
             } else {
-                if (chesspiece.color == 8) {
+                if (chesspiece.color == Player.WHITE) {
                     Position pos = new Position(0, 2);
-                    pos.moveType = 3;
+                    pos.moveType = Position.longCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 } else {
                     Position pos = new Position(7, 2);
-                    pos.moveType = 3;
+                    pos.moveType = Position.longCastle;
                     pos.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(pos);
                 }
@@ -141,13 +139,13 @@ namespace Assets.Scripts {
             // Flipping mirrors the columns, so short castling goes west on a flipped board and
             // east on a normal one.
             if (isBoardFlipped) {
-                if (type == 2) {
+                if (type == Position.shortCastle) {
                     dir = Direction.WEST;
                 } else {
                     dir = Direction.EAST;
                 }
             } else {
-                if (type == 2) {
+                if (type == Position.shortCastle) {
                     dir = Direction.EAST;
                 } else {
                     dir = Direction.WEST;
@@ -174,7 +172,7 @@ namespace Assets.Scripts {
                 boardObj.UnmakeMiniMove();
             }
             if (lol) {
-                if (type == 2) {
+                if (type == Position.shortCastle) {
                     AddShortCastle(chesspiece);
                 } else {
                     AddLongCastle(chesspiece);
@@ -290,10 +288,10 @@ namespace Assets.Scripts {
                 return;
             }
             if (IsShortCastlingLegal(chesspiece, board)) {
-                CheckingCastling(chesspiece, board, 2);
+                CheckingCastling(chesspiece, board, Position.shortCastle);
             }
             if (IsLongCastlingLegal(chesspiece, board)) {
-                CheckingCastling(chesspiece, board, 3);
+                CheckingCastling(chesspiece, board, Position.longCastle);
             }
 
         }
@@ -306,12 +304,12 @@ namespace Assets.Scripts {
             if (boardObj.isOnBoard(newPosition)) {
                 if (board[newPosition.Row, newPosition.Column].piece != null) {
                     if (board[newPosition.Row, newPosition.Column].piece.color != chesspiece.color) {
-                        newPosition.moveType = 1;
+                        newPosition.moveType = Position.capture;
                         newPosition.fatherPos = new Position(chesspiece.position);
                         allPossibleMoves.Add(newPosition);
                     }
                 } else {
-                    newPosition.moveType = 0;
+                    newPosition.moveType = Position.normalMove;
                     newPosition.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(newPosition);
                 }

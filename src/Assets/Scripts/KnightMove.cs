@@ -59,12 +59,12 @@ namespace Assets.Scripts {
             if (boardObj.isOnBoard(newPosition)) {
                 if (board[newPosition.Row, newPosition.Column].piece != null) {
                     if (board[newPosition.Row, newPosition.Column].piece.color != chesspiece.color) {
-                        newPosition.moveType = 1;
+                        newPosition.moveType = Position.capture;
                         newPosition.fatherPos = new Position(chesspiece.position);
                         allPossibleMoves.Add(newPosition);
                     }
                 } else {
-                    newPosition.moveType = 0;
+                    newPosition.moveType = Position.normalMove;
                     newPosition.fatherPos = new Position(chesspiece.position);
                     allPossibleMoves.Add(newPosition);
                 }

@@ -91,9 +91,9 @@ namespace Assets.Scripts
 
             this.moveType = moveToBeMade.moveType;
 
-            // Only type 1 captures record the victim here. En passant and castling pieces are set
+            // Only captures record the victim here. En passant and castling pieces are set
             // through their own setters.
-            if (this.moveType == 1)
+            if (this.moveType == Position.capture)
             {
                 this.attackedPiece = new PieceState(
                     boardObj.Positions[moveToBeMade.Row, moveToBeMade.Column].piece.pieceType,

@@ -72,7 +72,7 @@ namespace Assets.Scripts {
             if (boardObj.isOnBoard(newPosition)) {
                 if (board[newPosition.Row, newPosition.Column].piece != null) {
                     if (board[newPosition.Row, newPosition.Column].piece.color != chesspiece.color) {
-                        newPosition.moveType = 1;
+                        newPosition.moveType = Position.capture;
                         newPosition.fatherPos = new Position(chesspiece.position);
                         allPossibleMoves.Add(newPosition);
                     }
@@ -85,14 +85,14 @@ namespace Assets.Scripts {
                             if (chesspiece.color == Player.BLACK) {
                                 if (boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Row + 1 == newPosition.Row
                                 && boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Column == newPosition.Column) {
-                                    newPosition.moveType = 4;
+                                    newPosition.moveType = Position.enpassant;
                                     newPosition.fatherPos = new Position(chesspiece.position);
                                     allPossibleMoves.Add(newPosition);
                                 }
                             } else {
                                 if (boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Row - 1 == newPosition.Row
                                     && boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Column == newPosition.Column) {
-                                    newPosition.moveType = 4;
+                                    newPosition.moveType = Position.enpassant;
                                     newPosition.fatherPos = new Position(chesspiece.position);
                                     allPossibleMoves.Add(newPosition);
                                 }
@@ -101,14 +101,14 @@ namespace Assets.Scripts {
                             if (chesspiece.color == Player.WHITE) {
                                 if (boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Row + 1 == newPosition.Row
                                     && boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Column == newPosition.Column) {
-                                    newPosition.moveType = 4;
+                                    newPosition.moveType = Position.enpassant;
                                     newPosition.fatherPos = new Position(chesspiece.position);
                                     allPossibleMoves.Add(newPosition);
                                 }
                             } else {
                                 if (boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Row - 1 == newPosition.Row
                                     && boardObj.enpasantHandler.GetEnpasantPos(chesspiece.color).Column == newPosition.Column) {
-                                    newPosition.moveType = 4;
+                                    newPosition.moveType = Position.enpassant;
                                     newPosition.fatherPos = new Position(chesspiece.position);
                                     allPossibleMoves.Add(newPosition);
                                 }
@@ -136,11 +136,11 @@ namespace Assets.Scripts {
                     break;
                 }
                 if (i == 0) {
-                    newPosition.moveType = 0;
+                    newPosition.moveType = Position.normalMove;
                     newPosition.fatherPos = new Position(chesspiece.position);
                 } else {
                     // moveType 5 marks the double step, set apart from the single step (0).
-                    newPosition.moveType = 5;
+                    newPosition.moveType = Position.pawnSkip;
                     newPosition.fatherPos = new Position(chesspiece.position);
                 }
                 allPossibleMoves.Add(newPosition);
