@@ -46,7 +46,6 @@ public class AiDifficultyPanel : MonoBehaviour
         continueButton.interactable = true;
         gameState.pausing = false;
         gameState.isAnalysisBoard = false;
-        gameState.isAnalysisBoard = false;
     }
     public void BlackSide()
     {
@@ -57,7 +56,6 @@ public class AiDifficultyPanel : MonoBehaviour
         utilsPanel.SetActive(true);
         continueButton.interactable = true;
         gameState.pausing = false;
-        gameState.isAnalysisBoard = false;
         gameState.isAnalysisBoard = false;
     }
     public void RandomSide()

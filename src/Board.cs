@@ -234,9 +234,8 @@ public class Board: MonoBehaviour
     /// move and is glued to it ("7.Nf3"); RemoveLastMoveFromPGN relies on that dot. moveType -1
     /// writes nothing and leaves pgnNumber untouched.
     /// </summary>
-    public void MoveToPGN(int moveType, Position from, Position to, Chesspiece cp, char promtionType = ' ')
+    public void MoveToPGN(int moveType, Position from, Position to, Chesspiece chesspiece, char promtionType = ' ')
     {
-        Chesspiece chesspiece = cp;
         string movString = "";
         if (moveType == -1)
         {
@@ -977,9 +976,9 @@ public class Board: MonoBehaviour
         chesspiece.position = null;
         if (chesspiece.color == (int)PieceColor.White)
         {
-            this.whitePieceGraveYard.Add(chesspiece.key, (Chesspiece)chesspiece);
+            this.whitePieceGraveYard.Add(chesspiece.key, chesspiece);
         }else{
-            this.blackPieceGraveYard.Add(chesspiece.key, (Chesspiece)chesspiece);
+            this.blackPieceGraveYard.Add(chesspiece.key, chesspiece);
         }
     }
     /// <summary>

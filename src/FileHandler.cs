@@ -154,8 +154,7 @@ public class FileHandler
             "Load"
         );
 
-        var result = await tcs.Task;
-        return result;
+        return await tcs.Task;
     }
 
 
@@ -181,8 +180,7 @@ public class FileHandler
             "Save"
         );
 
-        var result = await tcs.Task;
-        return result;
+        return await tcs.Task;
     }
     public void OpenSaveBrowser(string FEN)
     {

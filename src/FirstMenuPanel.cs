@@ -103,7 +103,6 @@ public class FirstMenuPanel : MonoBehaviour
         continueButton.interactable = true;
         gameState.pausing = false;
         gameState.isAnalysisBoard = false;
-        gameState.isAnalysisBoard = false;
     }
     
     public void FirstMenu_PlayWithAI_BTN()

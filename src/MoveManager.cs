@@ -208,16 +208,16 @@ public class MoveManager : MonoBehaviour
             int movePlateType = Position.normalMove;
             if (Positions[possibleMoveTo.Row, possibleMoveTo.Column].piece != null)
             {
-                movePlateType = (int)Position.capture;
+                movePlateType = Position.capture;
             }
 
             if (possibleMoveTo.moveType == Position.shortCastle)
             {
-                movePlateType = (int) Position.shortCastle;
+                movePlateType = Position.shortCastle;
             }
             else if (possibleMoveTo.moveType == Position.longCastle)
             {
-                movePlateType = (int) Position.longCastle;
+                movePlateType = Position.longCastle;
             }
             else if (possibleMoveTo.moveType == Position.enpassant)
             {

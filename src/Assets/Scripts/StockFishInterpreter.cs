@@ -157,7 +157,7 @@ namespace Assets.Scripts
                         // A pawn move always resets the half-move clock. The PieceMove path sets
                         // the clock itself, based on whether a piece was captured.
                         boardObj.UpdateHalfMoveClock(true);
-                        gameState.SwitchTurn((int)moveType, new Position(from), new Position(to), pieceCopy, _promoteType);
+                        gameState.SwitchTurn(moveType, new Position(from), new Position(to), pieceCopy, _promoteType);
                         moveType = -1;
                         _promoteType = ' ';
                     }
@@ -165,7 +165,7 @@ namespace Assets.Scripts
                     else if (((boardObj.Positions[from.Row, from.Column].piece.pieceType == (int)PieceType.KNIGHT) || (boardObj.Positions[from.Row, from.Column].piece.pieceType == (int)PieceType.BISHOP) || (boardObj.Positions[from.Row, from.Column].piece.pieceType == (int)PieceType.QUEEN) || (boardObj.Positions[from.Row, from.Column].piece.pieceType == (int)PieceType.ROOK)))
                     {
                         PieceMove(from, to);
-                        gameState.SwitchTurn((int)moveType, new Position(from), new Position(to), pieceCopy, _promoteType);
+                        gameState.SwitchTurn(moveType, new Position(from), new Position(to), pieceCopy, _promoteType);
                         moveType = -1;
                         _promoteType = ' ';
                     }
@@ -173,7 +173,7 @@ namespace Assets.Scripts
                     else if (boardObj.Positions[from.Row, from.Column].piece.pieceType == (int)PieceType.KING)
                     {
                         KingMove(from, to);
-                        gameState.SwitchTurn((int)moveType, new Position(from), new Position(to), pieceCopy, _promoteType);
+                        gameState.SwitchTurn(moveType, new Position(from), new Position(to), pieceCopy, _promoteType);
                         moveType = -1;
                         _promoteType = ' ';
                     }
@@ -339,7 +339,7 @@ namespace Assets.Scripts
                     //get enpassanted pawn position
                     Position epPawnPos = new Position(boardObj.enpasantHandler.GetEnpasantPos(pieceCopy.color));
                     //white enpassant
-                    if (pieceCopy.color == (int)(PieceType.WHITE))
+                    if (pieceCopy.color == (int)PieceType.WHITE)
                     {
                         //check if pawn moves to correct spot
                         if ((to.Row == epPawnPos.Row + 1) && (to.Column == epPawnPos.Column))
