@@ -440,13 +440,13 @@ public class Board: MonoBehaviour
     /// Call this before the move is played: it reads the mover from the from-square and, for an
     /// attack, the victim still standing on the to-square. Undo depends on that snapshot.
     /// </summary>
-    public void SaveState(Position fatherPiece, Position to, int moveType)
+    public void SaveState(Position fatherPos, Position to, int moveType)
     {
         var miniBoardState = new MiniBoardState(gameState.isWhiteTurn, isBoardFlipped);
         miniBoardState.PreviousFullMoveClock = fullMoveClock;
         miniBoardState.PreviousHalfMoveClock = halfMoveClock;
         miniBoardState.moveType = moveType;
-        miniBoardState.SetMovedFrom(Positions[fatherPiece.Row, fatherPiece.Column].piece);
+        miniBoardState.SetMovedFrom(Positions[fatherPos.Row, fatherPos.Column].piece);
         if (moveType == (int)MoveType.Attack)
         {
             miniBoardState.SetAttackedPiece(Positions[to.Row, to.Column].piece);
@@ -459,19 +459,19 @@ public class Board: MonoBehaviour
         // lookup in SaveShortCastle and SaveLongCastle.
         if (moveType == (int)MoveType.ShortCastle)
         {
-            Chesspiece king = Positions[fatherPiece.Row, fatherPiece.Column].piece;
+            Chesspiece king = Positions[fatherPos.Row, fatherPos.Column].piece;
             SaveShortCastle(miniBoardState, king);
         }
         if (moveType == (int)MoveType.LongCastle)
         {
-            Chesspiece king = Positions[fatherPiece.Row, fatherPiece.Column].piece;
+            Chesspiece king = Positions[fatherPos.Row, fatherPos.Column].piece;
             SaveLongCastle(miniBoardState, king);
         }
         if (moveType == (int)MoveType.Enpassant)
         {
             // The captured pawn is taken from the en passant handler rather than from the
             // to-square, because en passant lands on an empty square.
-            SaveEnpassant(miniBoardState, enpasantHandler.GetEnpasantPiece(Positions[fatherPiece.Row, fatherPiece.Column].piece.color));
+            SaveEnpassant(miniBoardState, enpasantHandler.GetEnpasantPiece(Positions[fatherPos.Row, fatherPos.Column].piece.color));
         }
         miniBoardStates.Push(miniBoardState);
     }
@@ -513,7 +513,7 @@ public class Board: MonoBehaviour
             switch (previousState.moveType)
             {
                 case (int)MoveType.None:
-                case (int)MoveType.Promotion:
+                case (int)MoveType.PAWN_SKIP:
                     UnmakeNormalMove(previousState, chesspiece);
                     break;
                 case (int)MoveType.Attack:
@@ -1380,11 +1380,10 @@ public class Board: MonoBehaviour
                 }
             }
         }
-        whiteKing = null;
-        whiteKing = blackPiece[blackKingKey] as Chesspiece;
-        if (whiteKing != null)
+        Chesspiece blackKing = blackPiece[blackKingKey] as Chesspiece;
+        if (blackKing != null)
         {
-            if (!whiteKing.hasMoved)
+            if (!blackKing.hasMoved)
             {
                 if (this.Positions[7, 7].piece != null && this.Positions[7, 7].piece.pieceType == (int)PieceType.Rook
                     && this.Positions[7, 7].piece.color == (int)PieceColor.Black && !this.Positions[7, 7].piece.hasMoved)
@@ -1578,7 +1577,7 @@ public class Board: MonoBehaviour
             Debug.Log("Error: " + e.Message);
         }
     }
-    public void TheOtherLoadPieces(List<PieceState> WhitePieces, List<PieceState> BlackPieces,
+    public void InitializeLoadedPieces(List<PieceState> WhitePieces, List<PieceState> BlackPieces,
                                     List<PieceState> w_graveyard, List<PieceState> b_graveyard,
                                     string enpassantPos = "")
     {
@@ -1682,7 +1681,7 @@ public class Board: MonoBehaviour
             gameState.currentPlayer = (int)PieceColor.Black;
             isBoardFlipped = true;
         }
-        TheOtherLoadPieces(WhitePieces, BlackPieces, w_graveyard, b_graveyard, enpassantPos);
+        InitializeLoadedPieces(WhitePieces, BlackPieces, w_graveyard, b_graveyard, enpassantPos);
         if (enpassantPos != "")
         {
             if (isBoardFlipped)
@@ -1715,7 +1714,7 @@ public class Board: MonoBehaviour
             gameState.isWhiteTurn = false;
             gameState.currentPlayer = (int)PieceColor.Black;
         }
-        TheOtherLoadPieces(WhitePieces, BlackPieces, w_graveyard, b_graveyard, enpassantPos);
+        InitializeLoadedPieces(WhitePieces, BlackPieces, w_graveyard, b_graveyard, enpassantPos);
         if (tempIsWhiteTurn == true && keepWhitePerspective == true)
         { 
             Debug.Log("White turn and white perspective"); 

@@ -344,9 +344,9 @@ public class GameState : MonoBehaviour
     public bool IsCheckMate(int player)
     {
         bool isEnded = false;
-        // Colour names for the game-over text; naturePlayerChecked is the winner.
-        string naturePlayerNotChecked = player == Constant.WHITE ? "Trắng" : "Đen";
-        string naturePlayerChecked = player == Constant.WHITE ? "Đen" : "Trắng";
+        // Colour names for the game-over text: the player asked about, and the opponent.
+        string playerColorName = player == Constant.WHITE ? "Trắng" : "Đen";
+        string opponentColorName = player == Constant.WHITE ? "Đen" : "Trắng";
         bool playerIsInCheck = false;
         bool isCheck = false;
         try
@@ -359,7 +359,7 @@ public class GameState : MonoBehaviour
                     Debug.Log("Player: " + player + " is checkmated");
                     isEnded = true;
                     isCheck = true;
-                    gameOverPanel.SetGameOver($"{naturePlayerChecked} thắng!!!", $"{naturePlayerNotChecked} bị chiếu bí");
+                    gameOverPanel.SetGameOver($"{opponentColorName} thắng!!!", $"{playerColorName} bị chiếu bí");
                 }
             }
             // No legal move while not in check is stalemate.
@@ -399,11 +399,11 @@ public class GameState : MonoBehaviour
         bool isLegalMove = false;
         // Iterates a copy because IsThereAnyLegalMove may change the piece tables while testing
         // moves.
-        Hashtable gettingTable = new();
+        Hashtable piecesCopy = new();
         if (player == Constant.WHITE)
         {
-            CopyHashTable(board.whitePiece, gettingTable);
-            foreach (DictionaryEntry entry in gettingTable)
+            CopyHashTable(board.whitePiece, piecesCopy);
+            foreach (DictionaryEntry entry in piecesCopy)
             {
                 Chesspiece chesspiece = (Chesspiece)entry.Value;
                 if (moveManager.IsThereAnyLegalMove(chesspiece).Count > 0)
@@ -415,8 +415,8 @@ public class GameState : MonoBehaviour
         }
         else if (player == Constant.BLACK)
         {
-            CopyHashTable(board.blackPiece, gettingTable);
-            foreach (DictionaryEntry entry in gettingTable)
+            CopyHashTable(board.blackPiece, piecesCopy);
+            foreach (DictionaryEntry entry in piecesCopy)
             {
                 Chesspiece chesspiece = (Chesspiece)entry.Value;
                 if (moveManager.IsThereAnyLegalMove(chesspiece).Count > 0)

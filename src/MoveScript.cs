@@ -2,7 +2,7 @@ using Assets.Scripts;
 using UnityEngine;
 
 /// <summary>
-/// A clickable move tile. It stores the target square and the origin square (fatherPiece) and
+/// A clickable move tile. It stores the target square and the origin square (fatherPos) and
 /// performs the move when clicked.
 /// </summary>
 public class MoveScript : MonoBehaviour
@@ -17,7 +17,7 @@ public class MoveScript : MonoBehaviour
     private bool isAttackingPlate;
     private int moveType;
     public Position position;
-    public Position fatherPiece;
+    public Position fatherPos;
 
     public int Row { get => row; set => row = value; }
     public int Col { get => col; set => col = value; }
@@ -26,7 +26,7 @@ public class MoveScript : MonoBehaviour
     /// Centres the 8x8 board on the origin: column 0 goes to x -3.5 and column 7 to x 3.5, and rows
     /// map the same way to y.
     /// </summary>
-    public void Init(int row, int col, Chesspiece chesspiece, int moveType, Position fatherPiece)
+    public void Init(int row, int col, Chesspiece chesspiece, int moveType, Position fatherPos)
     {
         transform.position = new Vector3(col - 3.5f, row - 3.5f, -4f);
 
@@ -34,7 +34,7 @@ public class MoveScript : MonoBehaviour
         this.Row = row;
         this.Col = col;
         this.moveType = moveType;
-        this.fatherPiece = new Position(fatherPiece);
+        this.fatherPos = new Position(fatherPos);
         this.position = new Position(row, col);
         this.position.moveType = moveType;
 
@@ -95,40 +95,40 @@ public class MoveScript : MonoBehaviour
         Board boardObj = GameObject.Find("Game").GetComponent<Board>();
         // Read before the move, while the origin square still holds the piece. It is also used
         // afterwards for the half move clock.
-        Chesspiece chesspiece = boardObj.Positions[fatherPiece.Row, fatherPiece.Column].piece;
+        Chesspiece chesspiece = boardObj.Positions[fatherPos.Row, fatherPos.Column].piece;
 
         if (chesspiece == null)
         {
-            Debug.Log("Chesspiece is null at father pos: " + fatherPiece.Row + " " + fatherPiece.Column);
+            Debug.Log("Chesspiece is null at father pos: " + fatherPos.Row + " " + fatherPos.Column);
             return;
         }
 
-        boardObj.SaveState(fatherPiece, new Position(row, col), moveType);
+        boardObj.SaveState(fatherPos, new Position(row, col), moveType);
 
         switch (moveType)
         {
             case Position.normalMove:
-                NormalMove(fatherPiece, new Position(row, col), boardObj.Positions, boardObj.Positions[fatherPiece.Row, fatherPiece.Column].piece, boardObj);
+                NormalMove(fatherPos, new Position(row, col), boardObj.Positions, boardObj.Positions[fatherPos.Row, fatherPos.Column].piece, boardObj);
                 break;
 
             case Position.capture:
-                AttackMove(fatherPiece, new Position(row, col), boardObj.Positions, boardObj);
+                AttackMove(fatherPos, new Position(row, col), boardObj.Positions, boardObj);
                 break;
 
             case Position.shortCastle:
-                ShortCastle(boardObj.Positions, boardObj.Positions[fatherPiece.Row, fatherPiece.Column].piece, boardObj);
+                ShortCastle(boardObj.Positions, boardObj.Positions[fatherPos.Row, fatherPos.Column].piece, boardObj);
                 break;
 
             case Position.longCastle:
-                LongCastle(boardObj.Positions, boardObj.Positions[fatherPiece.Row, fatherPiece.Column].piece, boardObj);
+                LongCastle(boardObj.Positions, boardObj.Positions[fatherPos.Row, fatherPos.Column].piece, boardObj);
                 break;
 
             case Position.enpassant:
-                EnpassantMove(fatherPiece, new Position(row, col), boardObj.Positions, boardObj.Positions[fatherPiece.Row, fatherPiece.Column].piece, boardObj);
+                EnpassantMove(fatherPos, new Position(row, col), boardObj.Positions, boardObj.Positions[fatherPos.Row, fatherPos.Column].piece, boardObj);
                 break;
 
             case Position.pawnSkip:
-                PawnSkip(fatherPiece, new Position(row, col), boardObj.Positions, boardObj.Positions[fatherPiece.Row, fatherPiece.Column].piece, boardObj);
+                PawnSkip(fatherPos, new Position(row, col), boardObj.Positions, boardObj.Positions[fatherPos.Row, fatherPos.Column].piece, boardObj);
                 break;
 
             default:
@@ -156,11 +156,11 @@ public class MoveScript : MonoBehaviour
         // move details instead.
         if (boardObj.Positions[row, col].piece.pieceType == Piece.PAWN && IsAbleToPromote(boardObj.Positions[row, col].piece, boardObj))
         {
-            OpenPromotionPanel(boardObj.Positions[row, col].piece, moveType, fatherPiece, new Position(row, col));
+            OpenPromotionPanel(boardObj.Positions[row, col].piece, moveType, fatherPos, new Position(row, col));
         }
         else
         {
-            gameState.SwitchTurn(moveType, fatherPiece, new Position(row, col), chesspiece);
+            gameState.SwitchTurn(moveType, fatherPos, new Position(row, col), chesspiece);
         }
 
         //the chesspiece has moved

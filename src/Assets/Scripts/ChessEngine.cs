@@ -373,7 +373,7 @@ namespace Assets.Scripts
                     );
                     break;
                 case Position.pawnSkip:
-                    PawmSkip(
+                    PawnSkip(
                         move.fatherPos,
                         new Position(move.Row, move.Column),
                         boardObj.Positions,
@@ -441,7 +441,7 @@ namespace Assets.Scripts
                     );
                     break;
                 case Position.pawnSkip:
-                    PawmSkip(
+                    PawnSkip(
                         chosenMove.fatherPos,
                         new Position(chosenMove.Row, chosenMove.Column),
                         boardObj.Positions,
@@ -634,7 +634,7 @@ namespace Assets.Scripts
         /// <summary>
         /// The pawn is recorded as open to en passant before BoardMove updates the board.
         /// </summary>
-        public void PawmSkip(Position from, Position to, Position[,] board, Chesspiece chesspiece)
+        public void PawnSkip(Position from, Position to, Position[,] board, Chesspiece chesspiece)
         {
             boardObj.Positions[from.Row, from.Column].piece.MoveGraphically((new Position(to.Row, to.Column)), true);
             boardObj.enpasantHandler.SetEnpasant(chesspiece);

@@ -155,7 +155,7 @@ namespace Assets.Scripts {
             // Each try moves from the king's real square to a square one or two steps away. It
             // never builds a path of single steps.
             Position toPos = chesspiece.position + dir;
-            bool lol = true;
+            bool isPathSafe = true;
             for (int i = 0; i < steps; i++) {
                 // Every try is saved and then undone, so boardObj.Positions is the same after the
                 // loop, including on the early break.
@@ -164,14 +164,14 @@ namespace Assets.Scripts {
                 // Check is tested on boardObj.Positions rather than on the board parameter,
                 // because that is the array BoardMove changed.
                 if (boardObj.IsInCheck(chesspiece.color, boardObj.Positions)) {
-                    lol = false;
+                    isPathSafe = false;
                     boardObj.UnmakeMiniMove();
                     break;
                 }
                 toPos = toPos + dir;
                 boardObj.UnmakeMiniMove();
             }
-            if (lol) {
+            if (isPathSafe) {
                 if (type == Position.shortCastle) {
                     AddShortCastle(chesspiece);
                 } else {

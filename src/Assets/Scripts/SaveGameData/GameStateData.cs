@@ -169,8 +169,7 @@ namespace Assets.Scripts
         Attack = 1,
         ShortCastle = 2,
         LongCastle = 3,
-        Enpassant = 4,
-        Promotion = 5
+        Enpassant = 4
     }
 
     /// <summary>
