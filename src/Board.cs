@@ -1618,7 +1618,7 @@ public class Board: MonoBehaviour
             if (whitePiece.ContainsKey(state.key))
             {
                 chesspiece = whitePiece[state.key] as Chesspiece;
-                if (chesspiece.pieceType != state.pieceType) //crazyHouse promotion
+                if (chesspiece.pieceType != state.pieceType)
                 {
                     chesspiece.PawnPromotion(chesspiece, state.pieceType, true);
                 }
@@ -1632,7 +1632,7 @@ public class Board: MonoBehaviour
             if (blackPiece.ContainsKey(state.key))
             {
                 chesspiece = blackPiece[state.key] as Chesspiece;
-                if (chesspiece.pieceType != state.pieceType) //crazyHouse promotion
+                if (chesspiece.pieceType != state.pieceType)
                 {
                     chesspiece.PawnPromotion(chesspiece, state.pieceType, true);
                 }
@@ -1645,7 +1645,7 @@ public class Board: MonoBehaviour
         foreach (var state in w_graveyard)
         {
             chesspiece = whitePiece[state.key] as Chesspiece;
-            if (chesspiece.pieceType != state.pieceType) //crazyHouse promotion
+            if (chesspiece.pieceType != state.pieceType)
             {
                 chesspiece.PawnPromotion(chesspiece, state.pieceType, true);
             }
@@ -1656,7 +1656,7 @@ public class Board: MonoBehaviour
         foreach(var state in b_graveyard)
         {
             chesspiece = blackPiece[state.key] as Chesspiece;
-            if (chesspiece.pieceType != state.pieceType) //crazyHouse promotion
+            if (chesspiece.pieceType != state.pieceType)
             {
                 chesspiece.PawnPromotion(chesspiece, state.pieceType, true);
             }
@@ -1674,7 +1674,6 @@ public class Board: MonoBehaviour
                                     List<PieceState> w_graveyard, List<PieceState> b_graveyard,
                                     string enpassantPos = "")
     {
-        //crazyHouse update
         if(tempIsWhiteTurn == false)
         {
             gameState.isWhiteTurn = false;
@@ -1708,7 +1707,6 @@ public class Board: MonoBehaviour
     {
         isBoardFlipped = temp_isBoardFlipped;
        
-        //crazyHouse update
         if (tempIsWhiteTurn == false)
         {
             gameState.isWhiteTurn = false;
